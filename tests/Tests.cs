@@ -40,14 +40,15 @@ public class Tests
         Assert.Greater(new FileInfo(Log).Length, before);
     }
 
-    [TestCase("u", "v", "a", "用户名已存在，请选择其他的用户名")]
-    [TestCase("v", "e", "a", "该邮箱已被注册，请填写其他邮箱信息")]
-    [TestCase("v", "v", "b", "两次密码输入不一致")]
-    [TestCase("v", "v", "a", "验证码错误")]
+    [TestCase(" ", "v", "a", "用户名不能为空")]
+    [TestCase("u#", "v", "a", "用户名已存在，请选择其他的用户名")]
+    [TestCase("v#", "e", "a", "该邮箱已被注册，请填写其他邮箱信息")]
+    [TestCase("v#", "v", "b", "两次密码输入不一致")]
+    [TestCase("v#", "v", "a", "验证码错误")]
     public void RegisterShowsRefusal(string name, string email, string confirm, string message)
     {
         string page = client.GetStringAsync(Url + "1").Result;
-        var form = new Dictionary<string, string>() { { "txtDisName", name + n }, { "txtEmail", email + n }, { "txtPwd", "a" },
+        var form = new Dictionary<string, string> { { "txtDisName", name.Replace("#", n) }, { "txtEmail", email + n }, { "txtPwd", "a" },
             { "txtConfirmPwd", confirm }, { "txtValidCode", "x" }, { "btnRegist", "注册" } };
         foreach (string field in new[] { "__VIEWSTATE", "__EVENTVALIDATION" })
             form[field] = Regex.Match(page, field + "\" value=\"([^\"]*)").Groups[1].Value;

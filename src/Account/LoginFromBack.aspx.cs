@@ -78,7 +78,7 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
 
     protected void btnRegist_Click(object sender, EventArgs e)
     {
-        if (string.IsNullOrEmpty(txtDisName.Text))
+        if (string.IsNullOrWhiteSpace(txtDisName.Text))
         {
             lblRegMsg.Text = "用户名不能为空";
             lblRegMsg.Visible = true;
@@ -94,7 +94,7 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
             return;
         }
 
-        if (string.IsNullOrEmpty(txtEmail.Text))
+        if (string.IsNullOrWhiteSpace(txtEmail.Text))
         {
             lblRegMsg.Text = "邮箱不能为空";
             lblRegMsg.Visible = true;
@@ -110,7 +110,7 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
             return;
         }
 
-        if (string.IsNullOrEmpty(txtPwd.Text) || string.IsNullOrEmpty(txtConfirmPwd.Text))
+        if (string.IsNullOrWhiteSpace(txtPwd.Text) || string.IsNullOrWhiteSpace(txtConfirmPwd.Text))
         {
             lblRegMsg.Text = "密码和确认密码不能为空";
             lblRegMsg.Visible = true;
@@ -141,7 +141,7 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
 
         QuasaLia.WAModel.Users.User newUser = new QuasaLia.WAModel.Users.User() { NickName=nickname,Email=email,ContactEmail=email
             ,Password=_encryptor.MD5HashFromString(pwd),RegisterTime=DateTime.Now
-            ,HomepageAddress=System.DateTime.Now.ToString("yyyyMMddhhmmss")
+            ,HomepageAddress=System.DateTime.Now.ToString("yyyyMMddHHmmssfff")
             ,CommentStataus=true,MessageStatus=true
         };
         int newUID = 0;
