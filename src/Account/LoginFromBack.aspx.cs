@@ -144,11 +144,9 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
             ,HomepageAddress=System.DateTime.Now.ToString("yyyyMMddHHmmssfff")
             ,CommentStataus=true,MessageStatus=true
         };
-        int newUID = 0;
         try
         {
-            newUID = _dalUser.Add(newUser);
-            newUser.UserID = newUID;
+            newUser.UserID = _dalUser.Add(newUser);
             HttpContext.Current.Session["User_Session_key"] = new WACommon.Web.SysUser()
             {
                 UserId=newUser.UserID,UserName=newUser.NickName,
