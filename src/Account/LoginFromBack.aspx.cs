@@ -86,8 +86,8 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
         }
 
         string nickname = txtDisName.Text.Trim();
-        bool bNickExit=_dalUser.NickNameExist(nickname);
-        if (bNickExit)
+        bool bNickExist=_dalUser.NickNameExist(nickname);
+        if (bNickExist)
         {
             lblRegMsg.Text = "用户名已存在，请选择其他的用户名";
             lblRegMsg.Visible = true;
@@ -102,8 +102,8 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
         }
 
         string email = txtEmail.Text.Trim();
-        bool bEmailExit = _dalUser.EmailExist(email);
-        if (bEmailExit)
+        bool bEmailExist = _dalUser.EmailExist(email);
+        if (bEmailExist)
         {
             lblRegMsg.Text = "该邮箱已被注册，请填写其他邮箱信息";
             lblRegMsg.Visible = true;
@@ -117,9 +117,9 @@ public partial class Account_LoginFromBack : System.Web.UI.Page
             return;
         }
         string pwd = txtPwd.Text.Trim();
-        string confrimPwd = txtConfirmPwd.Text.Trim();
+        string confirmPwd = txtConfirmPwd.Text.Trim();
 
-        if (pwd != confrimPwd)
+        if (pwd != confirmPwd)
         {
             lblRegMsg.Text = "两次密码输入不一致";
             lblRegMsg.Visible = true;
